@@ -1,0 +1,34 @@
+namespace SoundKernel
+{
+    public class skTransFunc
+    {
+        public int SourceIndex;  // Index for relevant source
+        public int I1;           // Start of sparse matrix for dense calculations
+        public int J1;           // Start of sparse matrix for dense calculations
+        public float[,,,] Contrib;
+        public int Version;      // Handling of topping indices: 0 for no tops, 1 for tops on source, 2 for with view line from reciever, 3 for received top
+        public double minX = -1000d;   // Minimum x
+        public double minY = -1000d;   // Minimum y
+        public double maxX = 1000d;    // Maximum x
+        public double maxY = 1000d;    // Maximum y
+        public int numI = 20;           // Number of x positions
+        public int numJ = 20;           // Number of y positions
+
+        // Structure constructor for dense matrix systems
+        public skTransFunc(int nUnits, int nDetails)
+        {
+            Contrib = new float[numI, numJ, nUnits, nDetails];
+            for (int i = 0, loopTo = numI - 1; i <= loopTo; i++)
+            {
+                for (int j = 0, loopTo1 = numJ - 1; j <= loopTo1; j++)
+                {
+                    for (int u = 0, loopTo2 = nUnits - 1; u <= loopTo2; u++)
+                    {
+                        for (int d = 0, loopTo3 = nDetails - 1; d <= loopTo3; d++)
+                            Contrib[i, j, u, d] = 0f;
+                    }
+                }
+            }
+        }
+    }
+}
