@@ -31,7 +31,7 @@ namespace SoundKernel
             TopScreens.Add(new skTopScreen(-1000, 20, 1000, 20, 45, enGroundType.F, enGroundType.D, enGroundType.D,
                 enHeightBase.terr, 2, 4));
             //Just one road
-            TopRoads.Add(new skTopRoad(-1000, 0, 1000, 0, 45, 6, 1, 0.2, 2, 2, enGroundType.F,
+            TopRoads.Add(new skTopRoad(-1000, 0, 1000, 0, 45, 6, 1, 0.2F, 2, 2, enGroundType.F,
                 enGroundType.F, enGroundType.D, enHeightBase.terr, 0));
             //Just one building
             TopBuildings.Add(new skTopBuilding(0, 40, enHeightBase.terr, 8, 12, 8, 1, 0, enRoofType.gabled,30));
@@ -216,7 +216,7 @@ namespace SoundKernel
             // Fill the Height axis
             for (int i = 0; i < Lb; i++)
             {
-                Lf = -1;
+                Lf = SctOne.Elem[SctOne.Elem.Length - 1].dist_h == Sct.Elem[i].dist_h ? SctOne.Elem.Length - 1 : -1;
                 for (int j = 0; j < SctOne.Elem.Length; j++)
                 {
                     if (SctOne.Elem[j].dist_h > Sct.Elem[i].dist_h)
@@ -226,7 +226,7 @@ namespace SoundKernel
                     }
                 }
 
-                Lo = -1;
+                Lo = SctTwo.Elem[SctTwo.Elem.Length - 1].dist_h == Sct.Elem[i].dist_h ? SctTwo.Elem.Length - 1 : -1;
                 for (int j = 0; j < SctTwo.Elem.Length; j++)
                 {
                     if (SctTwo.Elem[j].dist_h > Sct.Elem[i].dist_h)
@@ -288,6 +288,52 @@ namespace SoundKernel
 
         private void ReCalcTopIndexes()
         {
+            skTopIndex ti = TopIndexes;
+            ArrayList boxes = new ArrayList();//Kind, index and bounding box of each object
+            for (int k = 0; k < TopScreens.Count; k++)
+                boxes.Add(PolyBox(1, k, ((skTopScreen)TopScreens[k]).pGon));
+            for (int k = 0; k < TopRoads.Count; k++)
+                boxes.Add(PolyBox(2, k, ((skTopRoad)TopRoads[k]).pGon));
+            for (int k = 0; k < TopBuildings.Count; k++)
+            {
+                skTopBuilding bld = (skTopBuilding)TopBuildings[k];
+                boxes.Add(new double[] { 3, k, bld.x1, bld.y1, bld.x2, bld.y2 });
+            }
+            int h = 0;
+            for (int i = 0; i < ti.nx; i++)
+            {
+                for (int j = 0; j < ti.ny; j++)
+                {
+                    double cx = ti.x1 + i * ti.dx;
+                    double cy = ti.y1 + j * ti.dy;
+                    ti.Link[i, j, 0] = h;
+                    foreach (double[] b in boxes)
+                    {
+                        if (h < ti.numLinks && b[2] <= cx + ti.dx && b[4] >= cx && b[3] <= cy + ti.dy && b[5] >= cy)
+                        {
+                            ti.LinkList[h, 0] = (int)b[0];
+                            ti.LinkList[h, 1] = (int)b[1];
+                            ti.LinkList[h, 2] = i;
+                            ti.LinkList[h, 3] = j;
+                            h++;
+                        }
+                    }
+                    ti.Link[i, j, 1] = h - ti.Link[i, j, 0];
+                }
+            }
+        }
+
+        private static double[] PolyBox(int kind, int k, double[,] pGon)
+        {
+            double[] b = { kind, k, pGon[0, 0], pGon[0, 1], pGon[0, 0], pGon[0, 1] };
+            for (int v = 1; v < pGon.GetLength(0); v++)
+            {
+                b[2] = Math.Min(b[2], pGon[v, 0]);
+                b[3] = Math.Min(b[3], pGon[v, 1]);
+                b[4] = Math.Max(b[4], pGon[v, 0]);
+                b[5] = Math.Max(b[5], pGon[v, 1]);
+            }
+            return b;
         }
 
         /// <summary>

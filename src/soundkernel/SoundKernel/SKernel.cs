@@ -429,13 +429,15 @@ namespace SoundKernel
         #region DescreteSourcePoints
         private void DescreteSourcePoints()
         {
-            numDS = 10;
+            skTransFunc tf = (skTransFunc)((skReciever)SoundRecievers[idxR]).TransFuncs[idxC];
+            skSource src = (skSource)SoundSources[tf.SourceIndex];
+            numDS = src.nv;
             for (int a = 0; a < numDS; a++)
             {
-                SourcePoints[a].kx = a;
-                SourcePoints[a].ky = a;
-                SourcePoints[a].kz = (float)2;
-                SourcePoints[a].SourceIndex = 0;
+                SourcePoints[a].kx = src.x0 + src.pGon[a, 0];
+                SourcePoints[a].ky = src.y0 + src.pGon[a, 1];
+                SourcePoints[a].kz = src.h[a];
+                SourcePoints[a].SourceIndex = tf.SourceIndex;
                 for (int b = 0; b < numFreq; b++)
                 {
                     SourcePoints[a].Correction[b] = 0;
@@ -458,6 +460,38 @@ namespace SoundKernel
         #region RunPointToPoint
         private void RunPointToPoint()
         {
+            skReciever rt = (skReciever)SoundRecievers[idxR];
+            skTransFunc tf = (skTransFunc)rt.TransFuncs[idxC];
+            skMetClass met = (skMetClass)MetClasses[idxM];
+            typDescreteSources sp = SourcePoints[idxS];
+            double x = rt.x1 + (tf.I1 + idxCi) * rt.du;
+            double y = rt.y1 + (tf.J1 + idxCj) * rt.dv;
+
+            typTerrSection sct = TOPO.BuildSection(sp.kx, sp.ky, x, y);
+            sct.Temp = met.Temp;
+            sct.RH = met.RH;
+            sct.TempGrad = met.TGrad;
+            sct.Wind = met.VSpeed0;
+            double r = Math.Sqrt((x - sp.kx) * (x - sp.kx) + (y - sp.ky) * (y - sp.ky) + (rt.h - sp.kz) * (rt.h - sp.kz));
+            double[] dif = skProp.N2kR(sct, sp.kz, rt.h, false, 0);
+            double[] air = skProp.AirAbs(met.Temp, met.RH, r);
+
+            double e = 0;
+            for (int b = 0; b < numFreq; b++)
+            {
+                if (!FreqMask[b])
+                {
+                    e = e + dif[b] * Math.Pow(10, (air[b] + sp.Correction[b]) / 10);
+                }
+            }
+            e = e * sp.Fraction / (4 * Math.PI * r * r);
+            for (int u = 0; u < rt.numUnits; u++)
+            {
+                for (int d = 0; d < rt.numDetail; d++)
+                {
+                    tf.Contrib[idxCi, idxCj, u, d] += (float)e;
+                }
+            }
         }
         #endregion
     }

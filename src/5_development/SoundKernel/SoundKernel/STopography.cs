@@ -122,8 +122,8 @@ namespace SoundKernel
             int j = (int)((Y - this.y1) / this.dy);
             if (j < 0 | j >= ny - 1) { return; }
 
-            double xf = (X % dx) / dx;
-            double yf = (Y % dy) / dy;
+            double xf = ((X - this.x1) % dx) / dx;
+            double yf = ((Y - this.y1) % dy) / dy;
 
             double pZ = (1 - xf) * (1 - yf) * this.zGrid[i, j] +
                  xf * (1 - yf) * this.zGrid[i + 1, j] +
