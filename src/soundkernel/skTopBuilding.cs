@@ -215,7 +215,7 @@ namespace SoundKernel
                         double h1 = OutLines[i].Z;
                         double h2;
                         if (i == no - 1)
-                            h2 = OutLines[i].Z;
+                            h2 = OutLines[0].Z;
                         else
                             h2 = OutLines[i + 1].Z;
                         Heights[vi] = h1 + dr * (h2 - h1);

@@ -82,6 +82,11 @@ namespace SoundKernel.Tests
             Assert.Equal(36, gabled.y1);
             Assert.Equal(6, gabled.x2);
             Assert.Equal(44, gabled.y2);
+            // A ray along y = 38 meets the closing gable edge (-6, 40, 8)-(-6, 36, 6) halfway up, as the opposite one
+            typTerrSection cut = gabled.GetSection(-20, 38, 20, 38);
+            Assert.Equal(14, cut.Elem[1].dist_h, 3);
+            Assert.Equal(7, cut.Elem[1].height, 3);
+            Assert.Equal(7, cut.Elem[2].height, 3);
 
             skTopBuilding hip = new skTopBuilding(0, 40, enHeightBase.terr, 8, 12, 8, 1, 0, enRoofType.hiproof, 30);
             Assert.Equal(4, hip.OutLines.Length);
