@@ -248,7 +248,7 @@ namespace SoundKernel
             double dy = 10000d * System.Math.Sin(a / 180d * System.Math.PI);
             if (Forward)
             {
-                for (int i = 0, loopTo = ne - 2; i <= loopTo; i++)
+                for (int i = 0; i <= ne - 2; i++)
                 {
                     if (CleanCross(d0, h0, d0 + dx, h0 + dy, Sct.Elem[i].dist_h, Sct.Elem[i].height, Sct.Elem[i + 1].dist_h, Sct.Elem[i + 1].height, ref d1, ref h1))
                         return true;

@@ -15,9 +15,9 @@ namespace SoundKernel
 
         public skMetClass()
         {
-            for (int dirIndex = 0, loopTo = MetWeights.GetUpperBound(0); dirIndex <= loopTo; dirIndex++)
+            for (int dirIndex = 0; dirIndex <= MetWeights.GetUpperBound(0); dirIndex++)
             {
-                for (int speedindex = 0, loopTo1 = MetWeights.GetUpperBound(1); speedindex <= loopTo1; speedindex++)
+                for (int speedindex = 0; speedindex <= MetWeights.GetUpperBound(1); speedindex++)
                     MetWeights[dirIndex, speedindex] = 1f;
             }
         }

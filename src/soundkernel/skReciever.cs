@@ -30,7 +30,7 @@ namespace SoundKernel
         public skReciever()
         {
             // Some default values
-            for (int iUnit = 0, loopTo = numUnits - 1; iUnit <= loopTo; iUnit++)
+            for (int iUnit = 0; iUnit < numUnits; iUnit++)
             {
                 Units[iUnit].Unit = enSoundUnit.Leq;
                 Units[iUnit].FW = enFreqWeight.A;
@@ -53,13 +53,13 @@ namespace SoundKernel
             }
 
             // Reset receiver grid
-            for (int iu = 0, loopTo1 = nu - 1; iu <= loopTo1; iu++)
+            for (int iu = 0; iu < nu; iu++)
             {
-                for (int iv = 0, loopTo2 = nv - 1; iv <= loopTo2; iv++)
+                for (int iv = 0; iv < nv; iv++)
                 {
-                    for (int iUnit = 0, loopTo3 = numUnits - 1; iUnit <= loopTo3; iUnit++)
+                    for (int iUnit = 0; iUnit < numUnits; iUnit++)
                     {
-                        for (int iDetail = 0, loopTo4 = numDetail - 1; iDetail <= loopTo4; iDetail++)
+                        for (int iDetail = 0; iDetail < numDetail; iDetail++)
                             RecGrid[iu, iv, iUnit, iDetail] = -200f;
                     }
                 }

@@ -38,7 +38,7 @@ namespace SoundKernel
         public skSource()
         {
             // Some default values
-            for (int i = 0, loopTo = numSubs - 1; i <= loopTo; i++)
+            for (int i = 0; i < numSubs; i++)
             {
                 Subs[i].dH = 0f;                   // Source height relative to central point h0
                 Subs[i].typF = 0;                  // Reference curve type, step=0, one-third=1
@@ -53,23 +53,23 @@ namespace SoundKernel
                 Subs[i].Li = 102f;                 // Idle motor reference level
                 Subs[i].dL = new float[25, 5, 2];    // Reference level matrix
                                                      // Emission reference matrix
-                for (short dF = 0, loopTo1 = (short)(Subs[i].numF - 1); dF <= loopTo1; dF++)
+                for (int dF = 0; dF < Subs[i].numF; dF++)
                 {
-                    for (short dV = 0, loopTo2 = (short)(Subs[i].numV - 1); dV <= loopTo2; dV++)
+                    for (int dV = 0; dV < Subs[i].numV; dV++)
                         Subs[i].dL[dF, dV, 0] = 0f;
                 }
             }
 
             // Adjustment factor matrix
-            for (int hour = 0, loopTo3 = TFac.GetUpperBound(0); hour <= loopTo3; hour++)
+            for (int hour = 0; hour <= TFac.GetUpperBound(0); hour++)
             {
-                for (int ldag = 0, loopTo4 = TFac.GetUpperBound(1); ldag <= loopTo4; ldag++)
+                for (int ldag = 0; ldag <= TFac.GetUpperBound(1); ldag++)
                 {
-                    for (int dayindex = 0, loopTo5 = TFac.GetUpperBound(2); dayindex <= loopTo5; dayindex++)
+                    for (int dayindex = 0; dayindex <= TFac.GetUpperBound(2); dayindex++)
                         TFac[hour, ldag, dayindex] = 1f;
                 }
             }
-            for (int s = 0, loopTo6 = nv - 1; s <= loopTo6; s++)
+            for (int s = 0; s < nv; s++)
             {
                 pGon[s, 0] = 0d;
                 pGon[s, 1] = 0d;

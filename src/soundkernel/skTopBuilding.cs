@@ -158,7 +158,7 @@ namespace SoundKernel
             x2 = x1;
             y2 = y1;
             int ne = OutLines.GetLength(0);
-            for (int i = 1, loopTo = ne - 1; i <= loopTo; i++)
+            for (int i = 1; i < ne; i++)
             {
                 x1 = System.Math.Min(x1, OutLines[i].X);
                 y1 = System.Math.Min(y1, OutLines[i].Y);
@@ -167,14 +167,14 @@ namespace SoundKernel
             }
 
             OutVectors = new typGeoVector2D[ne];
-            for (int i = 0, loopTo1 = ne - 2; i <= loopTo1; i++)
+            for (int i = 0; i <= ne - 2; i++)
                 OutVectors[i] = skGeo.CalcVector(OutLines[i].X, OutLines[i].Y, OutLines[i + 1].X, OutLines[i + 1].Y);
             OutVectors[ne - 1] = skGeo.CalcVector(OutLines[ne - 1].X, OutLines[ne - 1].Y, OutLines[0].X, OutLines[0].Y);
             int qi = InLines.Length;
             InVectors = new typGeoVector2D[qi / 2];
             if (qi > 1)
             {
-                for (int i = 0, loopTo2 = qi - 2; i <= loopTo2; i += 2)
+                for (int i = 0; i <= qi - 2; i += 2)
                     InVectors[i / 2] = skGeo.CalcVector(InLines[i].X, InLines[i].Y, InLines[i + 1].X, InLines[i + 1].Y);
             }
         }
@@ -198,7 +198,7 @@ namespace SoundKernel
             enGroundType[] Ground = new enGroundType[no + ni];
             enTopSegType[] SegType = new enTopSegType[no + ni];
             typGeoVector2D Ray = skGeo.CalcVector(fx, fy, tx, ty);
-            for (int i = 0, loopTo = no - 1; i <= loopTo; i++)
+            for (int i = 0; i < no; i++)
             {
                 double xc = 0d;
                 double yc = 0d;
@@ -229,7 +229,7 @@ namespace SoundKernel
 
             if (vi > 0)
             {
-                for (int i = 0, loopTo1 = ni - 1; i <= loopTo1; i++)
+                for (int i = 0; i < ni; i++)
                 {
                     double xc = 0d;
                     double yc = 0d;
@@ -260,7 +260,7 @@ namespace SoundKernel
             }
 
             int[] idx = new int[no + ni];
-            for (int i = 0, loopTo2 = vi - 1; i <= loopTo2; i++)
+            for (int i = 0; i < vi; i++)
                 idx[i] = i;
             System.Array.Sort(Dists, idx, 0, vi);
             Sect.Elem = new typTerrElement[vi + 2];
@@ -269,7 +269,7 @@ namespace SoundKernel
             Sect.Elem[0].height = 0f;
             Sect.Elem[0].GroundType = enGroundType.hard;
             Sect.Elem[0].SegType = enTopSegType.housewall;
-            for (int i = 0, loopTo3 = vi - 1; i <= loopTo3; i++)
+            for (int i = 0; i < vi; i++)
             {
                 ci = idx[i];
                 Sect.Elem[i + 1].dist_h = (float)Dists[i];

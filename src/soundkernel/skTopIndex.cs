@@ -19,25 +19,25 @@ namespace SoundKernel
         {
 
             // Projektfelt
-            for (int i = 0, loopTo = nx - 1; i <= loopTo; i++)
+            for (int i = 0; i < nx; i++)
             {
-                for (int j = 0, loopTo1 = ny - 1; j <= loopTo1; j++)
+                for (int j = 0; j < ny; j++)
                     Link[i, j, 0] = 0;
             }
 
-            for (int i = 0, loopTo2 = nx - 1; i <= loopTo2; i++)
+            for (int i = 0; i < nx; i++)
             {
-                for (int j = 0, loopTo3 = ny - 1; j <= loopTo3; j++)
+                for (int j = 0; j < ny; j++)
                     Link[i, j, 1] = 0;
             }
 
-            for (int h = 0, loopTo4 = numLinks - 1; h <= loopTo4; h++)
+            for (int h = 0; h < numLinks; h++)
                 LinkList[h, 0] = 0;
-            for (int h = 0, loopTo5 = numLinks - 1; h <= loopTo5; h++)
+            for (int h = 0; h < numLinks; h++)
                 LinkList[h, 1] = 0;
-            for (int h = 0, loopTo6 = numLinks - 1; h <= loopTo6; h++)
+            for (int h = 0; h < numLinks; h++)
                 LinkList[h, 2] = 0;
-            for (int h = 0, loopTo7 = numLinks - 1; h <= loopTo7; h++)
+            for (int h = 0; h < numLinks; h++)
                 LinkList[h, 3] = 0;
         }
     }

@@ -18,13 +18,13 @@ namespace SoundKernel
         public skTransFunc(int nUnits, int nDetails)
         {
             Contrib = new float[numI, numJ, nUnits, nDetails];
-            for (int i = 0, loopTo = numI - 1; i <= loopTo; i++)
+            for (int i = 0; i < numI; i++)
             {
-                for (int j = 0, loopTo1 = numJ - 1; j <= loopTo1; j++)
+                for (int j = 0; j < numJ; j++)
                 {
-                    for (int u = 0, loopTo2 = nUnits - 1; u <= loopTo2; u++)
+                    for (int u = 0; u < nUnits; u++)
                     {
-                        for (int d = 0, loopTo3 = nDetails - 1; d <= loopTo3; d++)
+                        for (int d = 0; d < nDetails; d++)
                             Contrib[i, j, u, d] = 0f;
                     }
                 }
