@@ -26,7 +26,7 @@ namespace SoundKernel
         internal double kx;
         internal double ky;
         internal float kz;
-        internal Int32 SourceIndex;
+        internal int SourceIndex;
         internal float[] Correction;
         internal float Fraction;
     }

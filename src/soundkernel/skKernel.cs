@@ -1,4 +1,3 @@
-using SoundKernel;
 using System;
 using System.Collections;
 
@@ -131,7 +130,7 @@ namespace SoundKernel
 
             long dt1 = DateTime.Now.Ticks;
 
-            long tmo = dt1 + (long)(TmoSek * 10000000);
+            long tmo = dt1 + (long)(TmoSek * TimeSpan.TicksPerSecond);
 
             while (DateTime.Now.Ticks < tmo)
             {
@@ -145,7 +144,7 @@ namespace SoundKernel
             long dt2 = DateTime.Now.Ticks;
 
             double ticks = (dt2 - dt1 + 1);
-            double sec = ticks / 10000000;
+            double sec = ticks / TimeSpan.TicksPerSecond;
             double rate = n / sec;
 
             if (ppDone == 0)
@@ -394,8 +393,8 @@ namespace SoundKernel
                     }
                     for (int k = 0; k < SoundSources.Count; k++)
                     {
-                        int n = rt.TransFuncs.Add(new skTransFunc(nspecSnd, nspecRcv));
-                        skTransFunc tf = (skTransFunc)rt.TransFuncs[n];
+                        skTransFunc tf = new skTransFunc(nspecSnd, nspecRcv);
+                        rt.TransFuncs.Add(tf);
                         tf.SourceIndex = k;
                         tf.I1 = i;
                         tf.numI = kI;
@@ -442,7 +441,7 @@ namespace SoundKernel
                 {
                     SourcePoints[a].Correction[b] = 0;
                 }
-                SourcePoints[a].Fraction = (float)(1 / (float)numDS);
+                SourcePoints[a].Fraction = 1f / numDS;
             }
         }
         #endregion

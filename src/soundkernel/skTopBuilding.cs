@@ -189,7 +189,7 @@ namespace SoundKernel
         public typTerrSection GetSection(double fx, double fy, double tx, double ty)
         {
             var Sect = default(typTerrSection);
-            Sect.Elem = new typTerrElement[0 + 1];
+            Sect.Elem = new typTerrElement[1];
             int vi = 0;
             int no = OutLines.Length;
             int ni = InLines.Length / 2;

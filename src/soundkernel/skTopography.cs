@@ -353,7 +353,7 @@ namespace SoundKernel
                 for (int j = 0; j < sctn.pGon.GetLength(0) - 1 && skc; j++)
                 {
                     skc = MirrorBlock.AddMirror(sctn.pGon[j, 0], sctn.pGon[j, 1], sctn.pGon[j + 1, 0], sctn.pGon[j + 1, 1], 0.36F, sctn.h2[j], 2);
-                    skc = MirrorBlock.AddMirror(sctn.pGon[j + 1, 0], sctn.pGon[j + 1, 1], sctn.pGon[j, 0], sctn.pGon[j, 1], 0.36F, (float)(sctn.h2[j]), 2);
+                    skc = MirrorBlock.AddMirror(sctn.pGon[j + 1, 0], sctn.pGon[j + 1, 1], sctn.pGon[j, 0], sctn.pGon[j, 1], 0.36F, sctn.h2[j], 2);
                 }
             }
             for (int i = 0; i < TopBuildings.Count && skc; i++)
