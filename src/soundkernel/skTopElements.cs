@@ -50,7 +50,7 @@ namespace SoundKernel
 
         public typTerrSection GetSection(double fx, double fy, double tx, double ty)
         {
-            typTerrSection tty = new typTerrSection();
+            typTerrSection sct = new typTerrSection();
 
             double dx = tx - fx;
             double dy = ty - fy;
@@ -100,16 +100,16 @@ namespace SoundKernel
             GetTopPoint(tx, ty, out z1, out m1);
             pnt[k].X = tx; pnt[k].Y = ty; pnt[k].Z = z1; hx[k] = dist; mx[k] = m1; k++;
 
-            tty.Elem = new typTerrElement[k];
+            sct.Elem = new typTerrElement[k];
             for (int i = 0; i < k; i++)
             {
-                tty.Elem[i].dist_h = (float)hx[i];
-                tty.Elem[i].height = (float)pnt[i].Z;
-                tty.Elem[i].GroundType = mx[i];
-                tty.Elem[i].SegType = enTopSegType.ground;
+                sct.Elem[i].dist_h = (float)hx[i];
+                sct.Elem[i].height = (float)pnt[i].Z;
+                sct.Elem[i].GroundType = mx[i];
+                sct.Elem[i].SegType = enTopSegType.ground;
             }
 
-            return tty;
+            return sct;
         }
 
         public void GetTopPoint(double X, double Y, out float Z, out enGroundType m)
@@ -227,8 +227,8 @@ namespace SoundKernel
 
         public typTerrSection GetSection(double fx, double fy, double tx, double ty)
         {
-            typTerrSection tty = new typTerrSection();
-            tty.Elem = new typTerrElement[1];
+            typTerrSection sct = new typTerrSection();
+            sct.Elem = new typTerrElement[1];
 
             int n = 0;
             double[] hx = new double[nv * 6];
@@ -326,18 +326,18 @@ namespace SoundKernel
                 }
             }
 
-            if (n == 0) return tty;
+            if (n == 0) return sct;
 
-            tty.Elem = new typTerrElement[n];
+            sct.Elem = new typTerrElement[n];
             for (int i = 0; i < n; i++)
             {
-                tty.Elem[i].dist_h = (float)hx[i];
-                tty.Elem[i].height = (float)hg[i];
-                tty.Elem[i].GroundType = mx[i];
-                tty.Elem[i].SegType = st[i];
+                sct.Elem[i].dist_h = (float)hx[i];
+                sct.Elem[i].height = (float)hg[i];
+                sct.Elem[i].GroundType = mx[i];
+                sct.Elem[i].SegType = st[i];
             }
 
-            return tty;
+            return sct;
         }
 
     }
@@ -412,8 +412,8 @@ namespace SoundKernel
 
         public typTerrSection GetSection(double fx, double fy, double tx, double ty)
         {
-            typTerrSection tty = new typTerrSection();
-            tty.Elem = new typTerrElement[1];
+            typTerrSection sct = new typTerrSection();
+            sct.Elem = new typTerrElement[1];
 
             int n = 0;
             double[] hx = new double[nv * 11];
@@ -563,18 +563,18 @@ namespace SoundKernel
                 }
             }
 
-            if (n == 0) return tty;
+            if (n == 0) return sct;
 
-            tty.Elem = new typTerrElement[n];
+            sct.Elem = new typTerrElement[n];
             for (int i = 0; i < n; i++)
             {
-                tty.Elem[i].dist_h = (float)hx[i];
-                tty.Elem[i].height = (float)hg[i];
-                tty.Elem[i].GroundType = mx[i];
-                tty.Elem[i].SegType = st[i];
+                sct.Elem[i].dist_h = (float)hx[i];
+                sct.Elem[i].height = (float)hg[i];
+                sct.Elem[i].GroundType = mx[i];
+                sct.Elem[i].SegType = st[i];
             }
 
-            return tty;
+            return sct;
         }
 
     }
