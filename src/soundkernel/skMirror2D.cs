@@ -132,7 +132,7 @@ namespace SoundKernel
         private void AddImage(double x, double y, int m, int order, double factor)
         {
             typGeoVector2D M = Mirrors[m];
-            if (numImages >= maxImages || !InFront(m, x, y)) return;
+            if (numImages >= maxImages || order > Order[m] || !InFront(m, x, y)) return;
             double p = (x - M.X1) * M.uX + (y - M.Y1) * M.uY;
             double ix = 2 * (M.X1 + p * M.uX) - x;
             double iy = 2 * (M.Y1 + p * M.uY) - y;

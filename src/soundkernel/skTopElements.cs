@@ -62,9 +62,9 @@ namespace SoundKernel
                 np = 2;
             }
 
-            double sx = dx / np;
-            double sy = dy / np;
-            double d1 = dist / np;
+            double sx = dx / (np - 1);
+            double sy = dy / (np - 1);
+            double d1 = dist / (np - 1);
 
             typPoint[] pnt = new typPoint[np];
 

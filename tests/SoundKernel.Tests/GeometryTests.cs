@@ -117,6 +117,10 @@ namespace SoundKernel.Tests
             Assert.Equal(98.5, z, 4);
             grid.GetTopPoint(15, 0, out z, out m);
             Assert.Equal(101.5, z, 4);
+            // Ten grid steps along the slope: the last interval is as long as the others
+            typTerrSection s = grid.GetSection(-50, 0, 50, 0);
+            Assert.Equal(s.Elem[1].dist_h, s.Elem[9].dist_h - s.Elem[8].dist_h, 3);
+            Assert.Equal(95 + s.Elem[8].dist_h / 10, s.Elem[8].height, 3);
             grid.GetTopPoint(2000, 0, out z, out m);
             Assert.Equal(0, z);
             Assert.Equal(enGroundType.D, m);

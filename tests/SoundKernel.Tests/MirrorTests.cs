@@ -85,6 +85,11 @@ namespace SoundKernel.Tests
             Assert.Equal(-1, FindImage(mb, 5, 45));
             Assert.Equal(-1, FindImage(mb, 5, 55));
             Assert.Equal(4, mb.numImages);
+
+            // Highest order zero: the mirror reflects nothing
+            mb.Order[0] = 0;
+            mb.Refresh();
+            Assert.Equal(-1, FindImage(mb, 5, 5));
         }
     }
 }
